@@ -91,7 +91,7 @@ namespace TextReader
                     i += 2; utf8 = true;
                     continue;     // Two byte character.
                 }
-                if (byteText[i] >= 0xE0 && byteText[i] <= 0xF0 && byteText[i + 1] >= 0x80 && byteText[i + 1] < 0xC0 && byteText[i + 2] >= 0x80 && byteText[i + 2] < 0xC0)
+                if (byteText[i] >= 0xE0 && byteText[i] <= 0xEF && byteText[i + 1] >= 0x80 && byteText[i + 1] < 0xC0 && byteText[i + 2] >= 0x80 && byteText[i + 2] < 0xC0)
                 {
                     i += 3;
                     utf8 = true;

@@ -1,6 +1,14 @@
 namespace TextReader
 {
     /// <summary>
+    /// A pair of ints; TextProcessor keeps the top (X) and bottom (Y) line of the shown page in one.
+    /// </summary>
+    internal struct Vector2Int
+    {
+        public int X;
+        public int Y;
+    }
+    /// <summary>
     /// Colour channels are held as doubles, as in the arrays Utility uses.
     /// </summary>
     public class RGB
