@@ -333,11 +333,12 @@ namespace TextReader
                     watch.Restart();
 
                 List<string> block = new List<string>();
-                // The edited page text is split back into one entry per line; those entries
-                // overwrite the file lines starting at the page's top line.
-                foreach (string str in result.Split('\n'))
+                // The edited page text is split back into one entry per line, without the '\n' that
+                // Render puts after the last line and the '\r' that a TextBox's Enter puts before
+                // '\n'; those entries overwrite the file lines starting at the page's top line.
+                foreach (string str in (result.EndsWith("\n") ? result.Remove(result.Length - 1) : result).Split('\n'))
                 {
-                    block.Add(str.Trim('\n'));
+                    block.Add(str.TrimEnd('\r'));
                 }
 
                 // The file is read again before writing so the edited page is written over the
@@ -359,9 +360,9 @@ namespace TextReader
                 if (debug)
                     watch.Restart();
                 List<string> block = new List<string>();
-                foreach (string str in result.Split('\n'))
+                foreach (string str in (result.EndsWith("\n") ? result.Remove(result.Length - 1) : result).Split('\n'))
                 {
-                    block.Add(str.Trim('\n'));
+                    block.Add(str.TrimEnd('\r'));
                 }
                 // Reading and writing run on the thread pool; the lines between them run after the
                 // await.
