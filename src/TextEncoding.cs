@@ -28,7 +28,7 @@ namespace TextReader
             if (bom[0] == 0xfe && bom[1] == 0xff) return Encoding.BigEndianUnicode; //UTF-16BE
             // The four-byte check comes after the two-byte FF FE check, so a UTF-32 little-endian
             // mark is reported as UTF-16LE here.
-            if (bom[0] == 0 && bom[1] == 0 && bom[2] == 0xfe && bom[3] == 0xff) return Encoding.UTF32;
+            if (bom[0] == 0 && bom[1] == 0 && bom[2] == 0xfe && bom[3] == 0xff) return Encoding.GetEncoding("utf-32BE");
             else return Encoding.ASCII;
 
         }
@@ -204,7 +204,7 @@ namespace TextReader
                 }
             }
             // Fall back to EUC-KR
-            text = Encoding.Default.GetString(byteText);
+            text = Encoding.GetEncoding("euc-kr").GetString(byteText);
             return Encoding.GetEncoding("euc-kr");
         }
     }

@@ -159,14 +159,22 @@ namespace TextReader
                 else
                     n = nowView.Y + 1;
                 // Paging back past line 0 pins the view to the top and redraws from there; paging
-                // forward past the last line just redraws the current page.
+                // forward past the last line just redraws the current page. A top line that is
+                // itself past the end shows the last page instead, and an empty file no lines.
                 if (n < 0)
                 {
                     nowView.X = 0;
                     return NewBlock(Progress.Refresh);
                 }
                 else if (n > finalLineNumber)
-                    return NewBlock(Progress.Refresh);
+                {
+                    if (progress != Progress.Refresh)
+                        return NewBlock(Progress.Refresh);
+                    if (finalLineNumber < 0)
+                        return block;
+                    nowView.X = finalLineNumber + 1;
+                    return NewBlock(Progress.Prev);
+                }
                 int x = n;
                 if (debug)
                     Debug.WriteLine("start :: {0} \n", n);
@@ -316,8 +324,7 @@ namespace TextReader
         }
         internal void SetPositionEnd()
         {
-            // One past the last line, so the next forward page hits the end check and redraws the
-            // current page instead.
+            // One past the last line, so the next page of any kind is the last page of the file.
             SetViewPosition(finalLineNumber + 1);
             return;
         }
@@ -335,7 +342,7 @@ namespace TextReader
                 List<string> block = new List<string>();
                 // The edited page text is split back into one entry per line, without the '\n' that
                 // Render puts after the last line and the '\r' that a TextBox's Enter puts before
-                // '\n'; those entries overwrite the file lines starting at the page's top line.
+                // '\n'; those entries replace the page's lines, so the lines after it shift.
                 foreach (string str in (result.EndsWith("\n") ? result.Remove(result.Length - 1) : result).Split('\n'))
                 {
                     block.Add(str.TrimEnd('\r'));
@@ -343,9 +350,12 @@ namespace TextReader
 
                 // The file is read again before writing so the edited page is written over the
                 // file as it is on disk.
-                data = File.ReadAllLines(filepath, enc);
-                for (int i = 0; i < block.Count; i++)
-                    data[lineNumber + i] = block[i];
+                List<string> lines = File.ReadAllLines(filepath, enc).ToList();
+                lines.RemoveRange(lineNumber, Math.Min(nowView.Y + 1, lines.Count) - lineNumber);
+                lines.InsertRange(lineNumber, block);
+                data = lines;
+                finalLineNumber = data.Count() - 1;
+                Binder.totalLines = finalLineNumber + 1;
                 File.WriteAllLines(filepath, data, enc);
 
                 if (debug)
@@ -366,9 +376,12 @@ namespace TextReader
                 }
                 // Reading and writing run on the thread pool; the lines between them run after the
                 // await.
-                data = await System.Threading.Tasks.Task.Run<IList<string>>(() => File.ReadAllLines(filepath, enc));
-                for (int i = 0; i < block.Count; i++)
-                    data[lineNumber + i] = block[i];
+                List<string> lines = await System.Threading.Tasks.Task.Run(() => File.ReadAllLines(filepath, enc).ToList());
+                lines.RemoveRange(lineNumber, Math.Min(nowView.Y + 1, lines.Count) - lineNumber);
+                lines.InsertRange(lineNumber, block);
+                data = lines;
+                finalLineNumber = data.Count() - 1;
+                Binder.totalLines = finalLineNumber + 1;
                 block = null;
                 await System.Threading.Tasks.Task.Run(() => File.WriteAllLines(filepath, data, enc));
                 if (debug)
