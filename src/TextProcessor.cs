@@ -333,7 +333,7 @@ namespace TextReader
         internal void TextUpdate(string result)
         {
             //find lines
-            if (Binder.RenderingText != null && !Binder.RenderingText.Equals(result, StringComparison.CurrentCulture))
+            if (filepath != null && Binder.RenderingText != null && !Binder.RenderingText.Equals(result, StringComparison.CurrentCulture))
             {
                 Stopwatch watch = new Stopwatch();
                 if (debug)
@@ -364,7 +364,7 @@ namespace TextReader
         }
         internal async System.Threading.Tasks.Task TextUpdateAsync(string result)
         {
-            if (Binder.RenderingText != null && !Binder.RenderingText.Equals(result, StringComparison.CurrentCulture))
+            if (filepath != null && Binder.RenderingText != null && !Binder.RenderingText.Equals(result, StringComparison.CurrentCulture))
             {
                 Stopwatch watch = new Stopwatch();
                 if (debug)
