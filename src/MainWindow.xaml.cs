@@ -85,7 +85,7 @@ namespace TextReader
                     tp.GetView(textViewer, Progress.Refresh);
                     break;
                 case Key.End:
-                    // The view is left one line past the end, from where only Prev reads a page.
+                    // The view is left one line past the end, and a Prev page from there ends on the last line.
                     tp.SetPositionEnd();
                     tp.GetView(textViewer, Progress.Prev);
                     break;
