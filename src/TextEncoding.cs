@@ -14,7 +14,6 @@ namespace TextReader
         /// </summary>
         public static Encoding GetEncoding(string filename)
         {
-            Encoding encoding = Encoding.Default;
             // Read the BOM
             var bom = new byte[4];
             using (var file = new FileStream(filename, FileMode.Open, FileAccess.Read))
@@ -50,7 +49,7 @@ namespace TextReader
             else if (byteText.Length >= 4 && byteText[0] == 0xFF && byteText[1] == 0xFE && byteText[2] == 0x00 && byteText[3] == 0x00)
             {
                 text = Encoding.UTF32.GetString(byteText, 4, byteText.Length - 4);
-                return System.Text.Encoding.UTF32;
+                return Encoding.UTF32;
             }
             else if (byteText.Length >= 2 && byteText[0] == 0xFE && byteText[1] == 0xFF)
             {

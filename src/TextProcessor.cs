@@ -115,7 +115,7 @@ namespace TextReader
             {
                 if (double.IsNaN(textViewer.LineHeight))
                 {
-                    throw new TextReader.TRExceptions.LineHeightNaN();
+                    throw new TRExceptions.LineHeightNaN();
                 }
                 if (debug)
                     Debug.WriteLine("true lineheight >>> {0}\n", textViewer.LineHeight);
@@ -124,7 +124,7 @@ namespace TextReader
                 tf = new Typeface(textViewer.FontFamily, textViewer.FontStyle, textViewer.FontWeight, textViewer.FontStretch);
                 // Whole rows only: a 500-unit area with a 24-unit line height gives floor(20.8) =
                 // 20 rows.
-                LineCount = Math.Floor((double)viewerSize.Y / textViewer.LineHeight);
+                LineCount = Math.Floor(viewerSize.Y / textViewer.LineHeight);
                 if (debug)
                     Debug.WriteLine("{0}\n\t :-> {1}\n", Environment.NewLine, viewerSize);
                 if (debug)
@@ -179,7 +179,6 @@ namespace TextReader
                 if (debug)
                     Debug.WriteLine("start :: {0} \n", n);
                 bool isEndFile = false;
-                Stopwatch st = new Stopwatch();
                 // The test is count <= LineCount, so the loop takes one line more than fits, and
                 // that extra line is dropped after the loop unless the file ran out first.
                 while (count <= LineCount)
@@ -256,7 +255,7 @@ namespace TextReader
                 if (debug)
                     
                     Debug.WriteLine("text: {0}", sb.ToString());
-                Binder.RenderingText = (sb.ToString());
+                Binder.RenderingText = sb.ToString();
                 return false;
             }
             else
@@ -332,13 +331,8 @@ namespace TextReader
 
         internal void TextUpdate(string result)
         {
-            //find lines
             if (filepath != null && Binder.RenderingText != null && !Binder.RenderingText.Equals(result, StringComparison.CurrentCulture))
             {
-                Stopwatch watch = new Stopwatch();
-                if (debug)
-                    watch.Restart();
-
                 List<string> block = new List<string>();
                 // The edited page text is split back into one entry per line, without the '\n' that
                 // Render puts after the last line and the '\r' that a TextBox's Enter puts before
@@ -357,18 +351,12 @@ namespace TextReader
                 finalLineNumber = data.Count() - 1;
                 Binder.totalLines = finalLineNumber + 1;
                 File.WriteAllLines(filepath, data, enc);
-
-                if (debug)
-                    watch.Stop();
             }
         }
-        internal async System.Threading.Tasks.Task TextUpdateAsync(string result)
+        internal async Task TextUpdateAsync(string result)
         {
             if (filepath != null && Binder.RenderingText != null && !Binder.RenderingText.Equals(result, StringComparison.CurrentCulture))
             {
-                Stopwatch watch = new Stopwatch();
-                if (debug)
-                    watch.Restart();
                 List<string> block = new List<string>();
                 foreach (string str in (result.EndsWith("\n") ? result.Remove(result.Length - 1) : result).Split('\n'))
                 {
@@ -376,16 +364,13 @@ namespace TextReader
                 }
                 // Reading and writing run on the thread pool; the lines between them run after the
                 // await.
-                List<string> lines = await System.Threading.Tasks.Task.Run(() => File.ReadAllLines(filepath, enc).ToList());
+                List<string> lines = await Task.Run(() => File.ReadAllLines(filepath, enc).ToList());
                 lines.RemoveRange(lineNumber, Math.Min(nowView.Y + 1, lines.Count) - lineNumber);
                 lines.InsertRange(lineNumber, block);
                 data = lines;
                 finalLineNumber = data.Count() - 1;
                 Binder.totalLines = finalLineNumber + 1;
-                block = null;
-                await System.Threading.Tasks.Task.Run(() => File.WriteAllLines(filepath, data, enc));
-                if (debug)
-                    watch.Stop();
+                await Task.Run(() => File.WriteAllLines(filepath, data, enc));
             }
         }
     }

@@ -14,8 +14,7 @@ namespace TextReader
         public Brush GetBrush(string colorName)
         {
             var converter = new BrushConverter();
-            var returnedBrush = (Brush)converter.ConvertFromString(colorName);
-            return returnedBrush;
+            return (Brush)converter.ConvertFromString(colorName);
         }
         public Brush GetBrush(Color color)
         {
@@ -27,7 +26,7 @@ namespace TextReader
         /// </summary>
         public Brush GetBrush(double[] rgb)
         {
-            return new SolidColorBrush(new Color() { A = (byte)255, R = (byte)(Math.Round(rgb[0])), G = (byte)(Math.Round(rgb[1])), B = (byte)(Math.Round(rgb[2])) });
+            return new SolidColorBrush(new Color() { A = 255, R = (byte)(Math.Round(rgb[0])), G = (byte)(Math.Round(rgb[1])), B = (byte)(Math.Round(rgb[2])) });
         }
         public Color GetColor(string colorName)
         {
@@ -40,7 +39,7 @@ namespace TextReader
         }
         public Color GetColor(double[] rgb)
         {
-            return new Color() { A = (byte)255, R = (byte)(Math.Round(rgb[0])), G = (byte)(Math.Round(rgb[1])), B = (byte)(Math.Round(rgb[2])) };
+            return new Color() { A = 255, R = (byte)(Math.Round(rgb[0])), G = (byte)(Math.Round(rgb[1])), B = (byte)(Math.Round(rgb[2])) };
         }
         /// <summary>
         /// The order is R, G, B with no alpha, so it pairs with GetBrush and GetColor that take an

@@ -19,9 +19,9 @@ namespace TextReader {
 
         public bool debug = false;
 
-        public System.Windows.Media.FontFamily Font = null;
-        public System.Windows.Media.Brush FGColor = null;
-        public System.Windows.Media.Brush BGColor = null;
+        public FontFamily Font = null;
+        public Brush FGColor = null;
+        public Brush BGColor = null;
 
         Utility util = new Utility();
 
@@ -72,7 +72,7 @@ namespace TextReader {
         private void MakeControl() {
             // The font and size lists are filled only once the window has loaded, so Font and Size
             // must be set by the caller before it is shown for them to be preselected.
-            foreach (System.Windows.Media.FontFamily d in Fonts.SystemFontFamilies) {
+            foreach (FontFamily d in Fonts.SystemFontFamilies) {
                 FontList.Items.Add(d);
             }
             FontList.Items.IsLiveSorting = true;
@@ -179,7 +179,7 @@ namespace TextReader {
         }
 
         private void FontList_SelectionChanged(object sender, SelectionChangedEventArgs e) {
-            System.Windows.Media.FontFamily font = (System.Windows.Media.FontFamily) e.AddedItems[0];
+            FontFamily font = (FontFamily) e.AddedItems[0];
             sampleText.FontFamily = font;
             Font = font;
         }
