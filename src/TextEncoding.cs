@@ -177,15 +177,15 @@ namespace TextReader
                     else
                         jj += 9;
                     if (byteText[jj] == 0x22 || byteText[jj] == 0x27) jj++;//skip quote 
-                    int strcount = jj;
+                    int nameStart = jj;
                     // The name runs over letters, digits, '-' and '_', so a closing quote or a
                     // space ends it.
                     while (jj < taster &&
                         (byteText[jj] == 0x5F || byteText[jj] == 0x2d || (byteText[jj] >= 0x30 && byteText[jj] <= 0x39) || (byteText[jj] >= 0x61 && byteText[jj] <= 0x7A) || (byteText[jj] >= 0x41 && byteText[jj] <= 0x5A)) //encodinds characers
                         )                                                           //ascii code ver.
                         jj++;
-                    byte[] chname = new byte[jj - strcount];
-                    Array.Copy(byteText, strcount, chname, 0, jj - strcount);
+                    byte[] chname = new byte[jj - nameStart];
+                    Array.Copy(byteText, nameStart, chname, 0, jj - nameStart);
                     try
                     {
                         string name = Encoding.ASCII.GetString(chname);

@@ -77,8 +77,8 @@ namespace TextReader
             conf.Save();
             if (debug)
                 sw.Start();
-            string charset;
-            enc = TextEncoding.DetectTextEncoding(filepath, out charset, 1000);
+            string text;
+            enc = TextEncoding.DetectTextEncoding(filepath, out text, 1000);
             data = File.ReadLines(filepath, enc).ToList();
             if (debug)
                 sw.Stop();
@@ -87,10 +87,10 @@ namespace TextReader
             nowView.X = 0;
             nowView.Y = 0;
             // The title is the part after the last backslash, with a ".txt" ending removed.
-            string temp = filepath.Substring(filepath.LastIndexOf('\\') + 1);
-            if (temp.EndsWith(".txt"))
-                temp = temp.Substring(0, temp.Length - 4);
-            Binder.BookTitle = temp;
+            string title = filepath.Substring(filepath.LastIndexOf('\\') + 1);
+            if (title.EndsWith(".txt"))
+                title = title.Substring(0, title.Length - 4);
+            Binder.BookTitle = title;
             if (debug)
                 Debug.WriteLine(string.Format("TextProcessor Open()\n\t :-> {0}\n", sw.Elapsed));
             if(debug)
@@ -132,7 +132,7 @@ namespace TextReader
                 if (debug)
                     Debug.WriteLine("\t :-> line count - {0} \n", LineCount);
                 if (debug)
-                    Debug.WriteLine("viewCheck() End\n");
+                    Debug.WriteLine("RendererCheck() End\n");
                 return false;
             }
             catch(TRExceptions.LineHeightNaN)
@@ -301,7 +301,7 @@ namespace TextReader
             if (debug)
                 sw.Stop();
             if (debug)
-                Debug.WriteLine("Call Present()\n\t :-> {0}\n", sw.Elapsed);
+                Debug.WriteLine("Call Render()\n\t :-> {0}\n", sw.Elapsed);
         }
 
         #region SetPos

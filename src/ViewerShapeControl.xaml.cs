@@ -72,8 +72,8 @@ namespace TextReader {
         private void MakeControl() {
             // The font and size lists are filled only once the window has loaded, so Font and Size
             // must be set by the caller before it is shown for them to be preselected.
-            foreach (FontFamily d in Fonts.SystemFontFamilies) {
-                FontList.Items.Add(d);
+            foreach (FontFamily family in Fonts.SystemFontFamilies) {
+                FontList.Items.Add(family);
             }
             FontList.Items.IsLiveSorting = true;
 
